@@ -127,6 +127,7 @@ namespace AXEET
             eet.SerioveCisloCertifikatu = Certifikat;
             eet.TestovaciRezim = TestovaciRezim;
             eet.Playground = Playground;
+            eet.CekatSekund = CekatSekund;
         }
     }
 }
